@@ -1,0 +1,183 @@
+using Torritix.Pla.P1.Common.Dto;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Security;
+
+namespace Torritix.Pla.P1.Common
+{
+    /// <summary>
+    /// Class to help build JSON text from JSON field items.
+    /// </summary>
+    public class JsonFieldItemHelper
+    {
+        /// <summary>
+        /// Quote character
+        /// </summary>
+        private const char Quote = '"';
+
+        /// <summary>
+        /// Takes a valid JSON object and builds a String that can be joined together to form a JSON Object or List
+        /// </summary>
+        /// <param name="item">The JsonFieldItem item to be converted to a String representing a JSON object</param>
+        /// <returns>A json string</returns>
+        /// <exception cref="ArgumentException">Thrown when item is null</exception>
+        public static string MakeJsonFragment(JsonFieldItem item)
+        {
+            if (item == null)
+            {
+                throw new ArgumentException("JSON field item cannot be null", nameof(item));
+            }
+            var jsonObject = new System.Text.StringBuilder();
+            // Build the field name
+            jsonObject.Append(Quote);
+            jsonObject.Append(item.Name);
+            jsonObject.Append(Quote);
+            jsonObject.Append(" : ");
+
+            // Add the start quote for the value if the item is not nested
+            if (!item.IsNested)
+            {
+                jsonObject.Append(Quote);
+            }
+
+            bool isValidJson = false;
+            // The whole item is wrapped as a one-field object only to test whether the value
+            // already forms valid JSON; escaping below runs only when it does not.
+            string lcJsonStr = BuildJson(item);
+            int offSetCounter = 0;
+
+            try
+            {
+                isValidJson = (Utility.ValidateJson(lcJsonStr)) ? true : false;
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                isValidJson = false;
+            }
+
+            /* To check whether Json string contains any special character 'Backslash(\\)' or 'Double-Quotes(")'  */
+            if (!isValidJson)
+            {
+                // A run of backslashes is taken as already escaped when its length is even; an odd
+                // run gets one extra backslash at its start, so "a\b" becomes "a\\b" while "a\\b"
+                // stays as is.
+                if (item.Value.Contains("\\"))
+                {
+                    // Get indices of all the backslash characters from the string
+                    List<int> slashIndices = Utility.AllIndexesOf(item.Value, "\\");
+                    slashIndices.Sort();
+
+                    // Key - Starting index of "backslash" in the string 
+                    // Value - Number of consecutive "backslash" starting @ Key
+                    Dictionary<int, int> backSlash_indices_CountCollection = new Dictionary<int, int>();
+
+                    // Get consecutive "backslash" that are present in the string
+                    // eg. If there are 4 backslash together in the string, we need to treat them as two sets, each with length-2
+                    for (int i = 0; i < slashIndices.Count; i++)
+                    {
+                        int tmpIdx = 1, tmpCount = 1;
+
+                        // Counts how many backslashes follow this one without a gap, so a run of
+                        // three at index 4 gives 4 -> 3.
+                        while (slashIndices.Contains(slashIndices[i] + tmpIdx))
+                        {
+                            tmpIdx++;
+                            tmpCount++;
+                        }
+
+                        backSlash_indices_CountCollection.Add(slashIndices[i], tmpCount);
+
+                        // Moves i to the last index of the run so the loop continues after it; the
+                        // sorted list keeps IndexOf pointing at that run.
+                        if (tmpCount > 1)
+                        { i = slashIndices.IndexOf((slashIndices[i] + tmpCount) - 1); }
+                    }
+
+                    foreach (int s in backSlash_indices_CountCollection.Keys)
+                    {
+                        // Escape the "backslash" with another "backslash" when the count of consecutive "backslash" is not even
+                        if ((backSlash_indices_CountCollection[s] % 2) != 0)
+                        {
+                            // Each earlier insert shifts later positions right by one, so
+                            // offSetCounter adds the inserts made so far to the original index.
+                            item.Value = item.Value.Insert(s + offSetCounter, "\\");
+                            offSetCounter++;
+                        }
+                    }
+                }
+
+                // Quote indices are taken after the backslash pass, so they match the value as it
+                // is now; each quote gets a backslash in front, including one that was already
+                // escaped.
+                if (item.Value.Contains("\""))
+                {
+                    // Escape the Double-Quotes('"') from the Message
+                    List<int> dQuotes_Idx_Collection = Utility.AllIndexesOf(item.Value, "\"");
+
+                    offSetCounter = 0;
+                    foreach (int sIdx in dQuotes_Idx_Collection)
+                    {
+                        // Same shift rule as for backslashes: the n-th quote lands at its original
+                        // index plus n.
+                        item.Value = item.Value.Insert(sIdx + offSetCounter, "\\");
+                        offSetCounter++;
+                    }
+                }
+            }
+
+            // Add value 
+            jsonObject.Append(item.Value);
+
+            // Add the end quote if the value if the item is not nested
+            if (!item.IsNested)
+            {
+                jsonObject.Append(Quote);
+            }
+
+            // Build the rest of the message to form a whole field item
+            jsonObject.Append(", ");
+
+            return jsonObject.ToString();
+        }
+
+        /// <summary>
+        /// Converts a JSON field item into a valid JSON object
+        /// </summary>
+        /// <param name="item">The JsonFieldItem item to be converted to a String representing a JSON object</param>
+        /// <returns>JSON string</returns>
+        /// <exception cref="ArgumentException">Thrown when item is null</exception>
+        public static string BuildJson(JsonFieldItem item)
+        {
+            if (item == null)
+            {
+                throw new ArgumentException("JSON field item cannot be null", nameof(item));
+            }
+            var jsonObject = new System.Text.StringBuilder();
+            // Build the field name
+            jsonObject.Append(Quote);
+            jsonObject.Append(item.Name);
+            jsonObject.Append(Quote);
+            jsonObject.Append(" : ");
+
+            // Add the start quote for the value if the value if the item is not nested
+            if (!item.IsNested)
+            {
+                jsonObject.Append(Quote);
+            }
+
+            // Set and add the value 
+            jsonObject.Append(item.Value);
+
+            // Add the end quote if the value if the item is not nested
+            if (!item.IsNested)
+            {
+                jsonObject.Append(Quote);
+            }
+
+            // Nested values are written without quotes, so they must already be valid JSON text
+            // such as an object or array.
+            return "{" + jsonObject.ToString() + "}";
+        }
+    }
+}
