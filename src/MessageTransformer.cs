@@ -243,7 +243,7 @@ namespace Torritix.Pla.P1.Common
 
             if (string.IsNullOrEmpty(jsonTo))
             {
-                throw new ArgumentException("jsonFrom cannot be null", nameof(jsonTo));
+                throw new ArgumentException("jsonTo cannot be null", nameof(jsonTo));
             }
 
             var j1 = JObject.Parse(jsonFrom);

@@ -30,9 +30,9 @@ namespace Torritix.Pla.P1.Common
             string apiKey = string.Empty;
             if (headers != null && headers.Contains(AuthorizationHeaderName))
             {
-                // The header is checked with Contains first, so the selected value list is not
-                // null; only the first value is returned.
-                apiKey = headers.Where(m => m.Key == AuthorizationHeaderName).Select(m => m.Value).FirstOrDefault().FirstOrDefault();
+                // The header is checked with Contains first, so GetValues finds it in any letter
+                // case; only the first value is returned.
+                apiKey = headers.GetValues(AuthorizationHeaderName).FirstOrDefault();
             }
 
             return apiKey;
@@ -50,7 +50,7 @@ namespace Torritix.Pla.P1.Common
             {
                 // Same rule as for the API key: only the first value of a repeated header is
                 // returned, or an empty string when absent.
-                hmac = headers.Where(m => m.Key == HmacHeaderName).Select(m => m.Value).FirstOrDefault().FirstOrDefault();
+                hmac = headers.GetValues(HmacHeaderName).FirstOrDefault();
             }
 
             return hmac;
