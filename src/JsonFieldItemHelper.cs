@@ -42,14 +42,16 @@ namespace Torritix.Pla.P1.Common
             }
 
             bool isValidJson = false;
-            // The whole item is wrapped as a one-field object only to test whether the value
-            // already forms valid JSON; escaping below runs only when it does not.
+            // The whole item is wrapped as a one-field object only to test whether a nested value
+            // already forms valid JSON; a plain value is always escaped below. The escaping works
+            // on a copy, so the caller's item keeps its value.
             string lcJsonStr = BuildJson(item);
+            string value = item.Value;
             int offSetCounter = 0;
 
             try
             {
-                isValidJson = (Utility.ValidateJson(lcJsonStr)) ? true : false;
+                isValidJson = (item.IsNested && Utility.ValidateJson(lcJsonStr)) ? true : false;
             }
             catch (Newtonsoft.Json.JsonException)
             {
@@ -59,13 +61,12 @@ namespace Torritix.Pla.P1.Common
             /* To check whether Json string contains any special character 'Backslash(\\)' or 'Double-Quotes(")'  */
             if (!isValidJson)
             {
-                // A run of backslashes is taken as already escaped when its length is even; an odd
-                // run gets one extra backslash at its start, so "a\b" becomes "a\\b" while "a\\b"
-                // stays as is.
-                if (item.Value.Contains("\\"))
+                // Each run of backslashes gets as many again at its start, so "a\b" becomes "a\\b"
+                // and "a\\b" becomes "a\\\\b".
+                if (value.Contains("\\"))
                 {
                     // Get indices of all the backslash characters from the string
-                    List<int> slashIndices = Utility.AllIndexesOf(item.Value, "\\");
+                    List<int> slashIndices = Utility.AllIndexesOf(value, "\\");
                     slashIndices.Sort();
 
                     // Key - Starting index of "backslash" in the string 
@@ -96,38 +97,35 @@ namespace Torritix.Pla.P1.Common
 
                     foreach (int s in backSlash_indices_CountCollection.Keys)
                     {
-                        // Escape the "backslash" with another "backslash" when the count of consecutive "backslash" is not even
-                        if ((backSlash_indices_CountCollection[s] % 2) != 0)
-                        {
-                            // Each earlier insert shifts later positions right by one, so
-                            // offSetCounter adds the inserts made so far to the original index.
-                            item.Value = item.Value.Insert(s + offSetCounter, "\\");
-                            offSetCounter++;
-                        }
+                        // Escape each "backslash" of the run with another "backslash". Each earlier
+                        // insert shifts later positions right, so offSetCounter adds the inserts
+                        // made so far to the original index.
+                        value = value.Insert(s + offSetCounter, new string('\\', backSlash_indices_CountCollection[s]));
+                        offSetCounter += backSlash_indices_CountCollection[s];
                     }
                 }
 
                 // Quote indices are taken after the backslash pass, so they match the value as it
                 // is now; each quote gets a backslash in front, including one that was already
                 // escaped.
-                if (item.Value.Contains("\""))
+                if (value.Contains("\""))
                 {
                     // Escape the Double-Quotes('"') from the Message
-                    List<int> dQuotes_Idx_Collection = Utility.AllIndexesOf(item.Value, "\"");
+                    List<int> dQuotes_Idx_Collection = Utility.AllIndexesOf(value, "\"");
 
                     offSetCounter = 0;
                     foreach (int sIdx in dQuotes_Idx_Collection)
                     {
                         // Same shift rule as for backslashes: the n-th quote lands at its original
                         // index plus n.
-                        item.Value = item.Value.Insert(sIdx + offSetCounter, "\\");
+                        value = value.Insert(sIdx + offSetCounter, "\\");
                         offSetCounter++;
                     }
                 }
             }
 
             // Add value 
-            jsonObject.Append(item.Value);
+            jsonObject.Append(value);
 
             // Add the end quote if the value if the item is not nested
             if (!item.IsNested)

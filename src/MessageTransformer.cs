@@ -32,8 +32,8 @@ namespace Torritix.Pla.P1.Common
 
             foreach (KeyValuePair<string, JToken> item in o)
             {
-                // Nested objects and arrays become their indented JSON text, which
-                // MakeJsonFragment later writes back without quotes only if IsNested is set.
+                // Nested objects and arrays become their indented JSON text and are marked
+                // IsNested, so MakeJsonFragment writes them back without quotes.
                 var jsonField = item.Value.ToString();
                 if (!string.IsNullOrWhiteSpace(jsonField))
                 {
@@ -41,6 +41,7 @@ namespace Torritix.Pla.P1.Common
                     {
                         Name = item.Key,
                         Value = jsonField,
+                        IsNested = item.Value is JContainer,
                     };
 
                     result.Add(jsonItem);
@@ -90,7 +91,8 @@ namespace Torritix.Pla.P1.Common
                         var jsonItem = new JsonFieldItem
                         {
                             Name = item.Key,
-                            Value = new NetworkCredential("", jsonField).Password
+                            Value = new NetworkCredential("", jsonField).Password,
+                            IsNested = item.Value is JContainer
                         };
 
                         result.Add(jsonItem);
@@ -111,9 +113,9 @@ namespace Torritix.Pla.P1.Common
                 hasEvStr = null;
                 return result;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw ex;
+                throw;
             }
             finally/* Handled SecureString obj to dispose */
             {
@@ -137,7 +139,8 @@ namespace Torritix.Pla.P1.Common
                 var jsonItem = new JsonFieldItem
                 {
                     Name = item.Key,
-                    Value = item.Value.ToString()
+                    Value = item.Value.ToString(),
+                    IsNested = item.Value is JContainer
                 };
                 result.Add(jsonItem);
             }
@@ -198,9 +201,9 @@ namespace Torritix.Pla.P1.Common
             }
 
             // The trimmed text ends in the last fragment's comma, which is dropped. An empty list
-            // gives an empty string here and Substring then throws.
+            // gives an empty string here and an empty object.
             var retStr = sb.ToString().Trim();
-            retStr = retStr.Substring(0, retStr.Length - 1);
+            retStr = retStr.Substring(0, Math.Max(retStr.Length - 1, 0));
             retStr = "{ " + retStr + " }";
 
             return retStr;
@@ -281,9 +284,9 @@ namespace Torritix.Pla.P1.Common
                 throw new ArgumentException("List of JSON fields cannot be null", nameof(json));
             }
 
-            // Round trip through fields drops blank values unless "isEvEmpty" is "yes", and writes
-            // nested values back as quoted text.
-            List<JsonFieldItem> messageFields = MessageToFields(json);
+            // Round trip through fields keeps blank values and writes nested values back as they
+            // were; the updated field becomes a plain value.
+            List<JsonFieldItem> messageFields = EventValueToFields(json);
 
             var fieldUpdated = false;
             foreach (var item in messageFields)
@@ -291,6 +294,7 @@ namespace Torritix.Pla.P1.Common
                 if (item.Name.ToLowerInvariant() == name.ToLowerInvariant())
                 {
                     item.Value = value;
+                    item.IsNested = false;
                     fieldUpdated = true;
                     break;
                 }

@@ -373,9 +373,12 @@ namespace Torritix.Pla.P1.Common
         {
             if (_sdkLogger != null)
             {
-                // Clearing the field lets ConfigureLogger build a new logger on its next call.
+                // Clearing the field lets ConfigureLogger build a new logger on its next call; log
+                // calls are skipped until then.
                 _sdkLogger.Dispose();
                 _sdkLogger = null;
+                _canLogInfo = false;
+                _canLogError = false;
             }
         }
     }

@@ -57,26 +57,30 @@ namespace Torritix.Pla.P1.Common.Tests
             var fields = new List<JsonFieldItem>
             {
                 new JsonFieldItem { Name = "text", Value = "say \"hi\"" },
-                new JsonFieldItem { Name = "path", Value = @"C:\data" },
+                new JsonFieldItem { Name = "path", Value = @"\\srv\temp" },
                 new JsonFieldItem { Name = "body", Value = "{\"x\":1}", IsNested = true },
             };
 
             var message = JObject.Parse(MessageTransformer.FieldsToMessage(fields));
 
             Assert.Equal("say \"hi\"", (string)message["text"]);
-            Assert.Equal(@"C:\data", (string)message["path"]);
+            Assert.Equal(@"\\srv\temp", (string)message["path"]);
             Assert.Equal(1, (int)message["body"]["x"]);
-            Assert.ThrowsAny<ArgumentException>(() => MessageTransformer.FieldsToMessage(new List<JsonFieldItem>()));
+            Assert.Equal("say \"hi\"", fields[0].Value);
+            Assert.Empty(JObject.Parse(MessageTransformer.FieldsToMessage(new List<JsonFieldItem>())));
+
+            const string Json = "{\"b\":{\"x\":[1]},\"c\":[2]}";
+            Assert.True(JToken.DeepEquals(JObject.Parse(Json), JObject.Parse(MessageTransformer.FieldsToMessage(MessageTransformer.MessageToFields(Json)))));
         }
 
         [Theory]
         [InlineData("plain", false, "\"n\" : \"plain\", ")]
         [InlineData("a\"b", false, "\"n\" : \"a\\\"b\", ")]
         [InlineData(@"a\d", false, @"""n"" : ""a\\d"", ")]
-        [InlineData(@"a\\\d", false, @"""n"" : ""a\\\\d"", ")]
-        [InlineData(@"a\\b""c", false, @"""n"" : ""a\\b\""c"", ")]
+        [InlineData(@"a\\\d", false, @"""n"" : ""a\\\\\\d"", ")]
+        [InlineData(@"a\\b""c", false, @"""n"" : ""a\\\\b\""c"", ")]
         [InlineData("{\"x\":1}", true, "\"n\" : {\"x\":1}, ")]
-        public void FragmentEscapesOddBackslashRunsAndQuotes(string value, bool isNested, string fragment)
+        public void FragmentEscapesBackslashesAndQuotes(string value, bool isNested, string fragment)
         {
             Assert.Equal(fragment, JsonFieldItemHelper.MakeJsonFragment(new JsonFieldItem { Name = "n", Value = value, IsNested = isNested }));
         }
@@ -105,8 +109,8 @@ namespace Torritix.Pla.P1.Common.Tests
         [Fact]
         public void EditsJsonText()
         {
-            var json = JObject.Parse(MessageTransformer.FieldsUpdate("{\"Id\":\"1\"}", "id", "2"));
-            Assert.Equal("2", (string)json["Id"]);
+            var json = JObject.Parse(MessageTransformer.FieldsUpdate("{\"Id\":\"1\",\"body\":{\"x\":[1]},\"note\":\"\"}", "id", "2"));
+            Assert.True(JToken.DeepEquals(JObject.Parse("{\"Id\":\"2\",\"body\":{\"x\":[1]},\"note\":\"\"}"), json));
             Assert.Equal("new", (string)JObject.Parse(MessageTransformer.FieldsUpdate("{\"Id\":\"1\"}", "status", "new"))["status"]);
 
             Assert.Equal("{\"Id\":2,\"x\":0,\"id\":3}", MessageTransformer.JsonAddUpdate("{\"Id\":2,\"id\":3}", "{\"Id\":1,\"x\":0}"));
