@@ -65,17 +65,17 @@ namespace Torritix.Pla.P1.Common
                 //
                 if (configuration.SDKLogConfig.LogLevel != SDKLogLevel.None)
                 {
-                    // Limits below 512000 bytes, including zero and negatives, are replaced by
-                    // 5242880 (5 MiB) rather than raised to 512000.
+                    // Limits below 512000 bytes, including zero and negatives, are replaced by the
+                    // default (5 MiB) rather than raised to 512000.
                     if (configuration.SDKLogConfig.FileSizeLimitInBytes < 512000)
                     {
-                        configuration.SDKLogConfig.FileSizeLimitInBytes = 5242880;
+                        configuration.SDKLogConfig.FileSizeLimitInBytes = SDKLogConfiguration.DEFAULT_FILE_SIZE_LIMIT;
                     }
 
-                    // Zero or negative counts fall back to keeping five files.
+                    // Zero or negative counts fall back to the default of five files.
                     if (configuration.SDKLogConfig.RetainedFileCountLimit < 1)
                     {
-                        configuration.SDKLogConfig.RetainedFileCountLimit = 5;
+                        configuration.SDKLogConfig.RetainedFileCountLimit = SDKLogConfiguration.DEFAULT_RETAIN_FILE_COUNT_LIMIT;
                     }
 
                     // Logs go under FolderPath/ApiKey/Log. A null part makes Path.Combine throw
@@ -219,9 +219,9 @@ namespace Torritix.Pla.P1.Common
 
                     LogToFile(data);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.TraceError(ex2.ToString());
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
         }
@@ -280,9 +280,9 @@ namespace Torritix.Pla.P1.Common
 
                     LogToFile(data);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.TraceError(ex2.ToString());
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
         }
