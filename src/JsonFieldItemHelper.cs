@@ -2,7 +2,6 @@ using Torritix.Pla.P1.Common.Dto;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Security;
 
 namespace Torritix.Pla.P1.Common
 {
@@ -45,13 +44,13 @@ namespace Torritix.Pla.P1.Common
             // The whole item is wrapped as a one-field object only to test whether a nested value
             // already forms valid JSON; a plain value is always escaped below. The escaping works
             // on a copy, so the caller's item keeps its value.
-            string lcJsonStr = BuildJson(item);
+            string itemJson = BuildJson(item);
             string value = item.Value;
-            int offSetCounter = 0;
+            int offset = 0;
 
             try
             {
-                isValidJson = (item.IsNested && Utility.ValidateJson(lcJsonStr)) ? true : false;
+                isValidJson = item.IsNested && Utility.ValidateJson(itemJson);
             }
             catch (Newtonsoft.Json.JsonException)
             {
@@ -71,37 +70,35 @@ namespace Torritix.Pla.P1.Common
 
                     // Key - Starting index of "backslash" in the string 
                     // Value - Number of consecutive "backslash" starting @ Key
-                    Dictionary<int, int> backSlash_indices_CountCollection = new Dictionary<int, int>();
+                    Dictionary<int, int> backslashRunLengths = new Dictionary<int, int>();
 
                     // Get consecutive "backslash" that are present in the string
-                    // eg. If there are 4 backslash together in the string, we need to treat them as two sets, each with length-2
                     for (int i = 0; i < slashIndices.Count; i++)
                     {
-                        int tmpIdx = 1, tmpCount = 1;
+                        int runLength = 1;
 
                         // Counts how many backslashes follow this one without a gap, so a run of
                         // three at index 4 gives 4 -> 3.
-                        while (slashIndices.Contains(slashIndices[i] + tmpIdx))
+                        while (slashIndices.Contains(slashIndices[i] + runLength))
                         {
-                            tmpIdx++;
-                            tmpCount++;
+                            runLength++;
                         }
 
-                        backSlash_indices_CountCollection.Add(slashIndices[i], tmpCount);
+                        backslashRunLengths.Add(slashIndices[i], runLength);
 
                         // Moves i to the last index of the run so the loop continues after it; the
                         // sorted list keeps IndexOf pointing at that run.
-                        if (tmpCount > 1)
-                        { i = slashIndices.IndexOf((slashIndices[i] + tmpCount) - 1); }
+                        if (runLength > 1)
+                        { i = slashIndices.IndexOf((slashIndices[i] + runLength) - 1); }
                     }
 
-                    foreach (int s in backSlash_indices_CountCollection.Keys)
+                    foreach (int runStart in backslashRunLengths.Keys)
                     {
                         // Escape each "backslash" of the run with another "backslash". Each earlier
-                        // insert shifts later positions right, so offSetCounter adds the inserts
+                        // insert shifts later positions right, so offset adds the inserts
                         // made so far to the original index.
-                        value = value.Insert(s + offSetCounter, new string('\\', backSlash_indices_CountCollection[s]));
-                        offSetCounter += backSlash_indices_CountCollection[s];
+                        value = value.Insert(runStart + offset, new string('\\', backslashRunLengths[runStart]));
+                        offset += backslashRunLengths[runStart];
                     }
                 }
 
@@ -111,15 +108,15 @@ namespace Torritix.Pla.P1.Common
                 if (value.Contains("\""))
                 {
                     // Escape the Double-Quotes('"') from the Message
-                    List<int> dQuotes_Idx_Collection = Utility.AllIndexesOf(value, "\"");
+                    List<int> quoteIndices = Utility.AllIndexesOf(value, "\"");
 
-                    offSetCounter = 0;
-                    foreach (int sIdx in dQuotes_Idx_Collection)
+                    offset = 0;
+                    foreach (int quoteIndex in quoteIndices)
                     {
                         // Same shift rule as for backslashes: the n-th quote lands at its original
                         // index plus n.
-                        value = value.Insert(sIdx + offSetCounter, "\\");
-                        offSetCounter++;
+                        value = value.Insert(quoteIndex + offset, "\\");
+                        offset++;
                     }
                 }
             }
