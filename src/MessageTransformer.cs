@@ -25,9 +25,9 @@ namespace Torritix.Pla.P1.Common
 
             // The "isEvEmpty" flag decides whether fields with blank values are kept; only the
             // exact text "yes" keeps them, as empty strings.
-            if ((o["isEvEmpty"]) != null)
+            if (o["isEvEmpty"] != null)
             {
-                hasEvStr = (o.GetValue("isEvEmpty")).ToString();
+                hasEvStr = o.GetValue("isEvEmpty").ToString();
             }
 
             foreach (KeyValuePair<string, JToken> item in o)
@@ -72,20 +72,19 @@ namespace Torritix.Pla.P1.Common
 
                 var result = new List<JsonFieldItem>();
                 var hasEvStr = string.Empty;
-                JObject o;
-                NetworkCredential tmpObj = new NetworkCredential("", json);
+                NetworkCredential credential = new NetworkCredential("", json);
                 // The JSON is copied out of the SecureString into a plain string for parsing.
-                o = JObject.Parse(tmpObj.Password);
+                var o = JObject.Parse(credential.Password);
 
-                if ((o["isEvEmpty"]) != null)
+                if (o["isEvEmpty"] != null)
                 {
-                    hasEvStr = (o.GetValue("isEvEmpty")).ToString();
+                    hasEvStr = o.GetValue("isEvEmpty").ToString();
                 }
 
                 foreach (KeyValuePair<string, JToken> item in o)
                 {
-                    NetworkCredential valObj = new NetworkCredential("", item.Value.ToString());
-                    SecureString jsonField = valObj.SecurePassword;
+                    NetworkCredential fieldCredential = new NetworkCredential("", item.Value.ToString());
+                    SecureString jsonField = fieldCredential.SecurePassword;
                     if (jsonField.Length > 0)
                     {
                         var jsonItem = new JsonFieldItem
@@ -110,12 +109,7 @@ namespace Torritix.Pla.P1.Common
                     // Each per-field secure copy is disposed after its plain value is taken.
                     jsonField.Dispose();
                 }
-                hasEvStr = null;
                 return result;
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally/* Handled SecureString obj to dispose */
             {
@@ -249,22 +243,22 @@ namespace Torritix.Pla.P1.Common
                 throw new ArgumentException("jsonTo cannot be null", nameof(jsonTo));
             }
 
-            var j1 = JObject.Parse(jsonFrom);
-            var j2 = JObject.Parse(jsonTo);
-            foreach (KeyValuePair<string, JToken> item in j1)
+            var fromObject = JObject.Parse(jsonFrom);
+            var toObject = JObject.Parse(jsonTo);
+            foreach (KeyValuePair<string, JToken> item in fromObject)
             {
                 try
                 {
                     // Property lookup is case-sensitive, unlike FieldsUpdate, so "Id" and "id"
                     // become two properties.
-                    var jp = j2.Property(item.Key);
-                    if (jp != null)
+                    var property = toObject.Property(item.Key);
+                    if (property != null)
                     {
-                        jp.Value = item.Value;
+                        property.Value = item.Value;
                     }
                     else
                     {
-                        j2.Add(item.Key, item.Value);
+                        toObject.Add(item.Key, item.Value);
                     }
                 }
                 catch (Exception ex)
@@ -274,7 +268,7 @@ namespace Torritix.Pla.P1.Common
                 }
             }
 
-            return j2.ToString(Formatting.None);
+            return toObject.ToString(Formatting.None);
         }
 
         public static string FieldsUpdate(string json, string name, string value)
