@@ -44,10 +44,10 @@ namespace Torritix.Pla.P1.Common
             try
             {
                 // Only a JSON object passes. A valid array such as [1] returns false.
-                JObject o = JObject.Parse(json);
+                JObject.Parse(json);
                 result = true;
             }
-            catch (JsonException ex)
+            catch (JsonException)
             {
                 result = false;
             }
