@@ -25,9 +25,7 @@ namespace Torritix.Pla.P1.Common.Security
             }
 
             var plainText = sb.ToString().TrimEnd('|');
-            var generatedHmac = ComputeHash(secretKey, plainText);
-
-            return generatedHmac;
+            return ComputeHash(secretKey, plainText);
         }
 
         public static string ComputeHash(string secretKey, string stringToHash)
@@ -37,9 +35,9 @@ namespace Torritix.Pla.P1.Common.Security
             // hash. The result is a Base64 HMAC-SHA512.
             var secretKeyBytes = Encoding.UTF8.GetBytes(secretKey.ToUpper());
             var messageBytes = Encoding.UTF8.GetBytes(stringToHash);
-            using (var hmacsha256 = new HMACSHA512(secretKeyBytes))
+            using (var hmacSha512 = new HMACSHA512(secretKeyBytes))
             {
-                var hash = hmacsha256.ComputeHash(messageBytes);
+                var hash = hmacSha512.ComputeHash(messageBytes);
 
                 base64String = Convert.ToBase64String(hash);
             }
