@@ -44,13 +44,12 @@ namespace Torritix.Pla.P1.Common
             // The whole item is wrapped as a one-field object only to test whether a nested value
             // already forms valid JSON; a plain value is always escaped below. The escaping works
             // on a copy, so the caller's item keeps its value.
-            string itemJson = BuildJson(item);
             string value = item.Value;
             int offset = 0;
 
             try
             {
-                isValidJson = item.IsNested && Utility.ValidateJson(itemJson);
+                isValidJson = item.IsNested && Utility.ValidateJson(BuildJson(item));
             }
             catch (Newtonsoft.Json.JsonException)
             {
@@ -60,47 +59,9 @@ namespace Torritix.Pla.P1.Common
             /* To check whether Json string contains any special character 'Backslash(\\)' or 'Double-Quotes(")'  */
             if (!isValidJson)
             {
-                // Each run of backslashes gets as many again at its start, so "a\b" becomes "a\\b"
-                // and "a\\b" becomes "a\\\\b".
-                if (value.Contains("\\"))
-                {
-                    // Get indices of all the backslash characters from the string
-                    List<int> slashIndices = Utility.AllIndexesOf(value, "\\");
-                    slashIndices.Sort();
-
-                    // Key - Starting index of "backslash" in the string 
-                    // Value - Number of consecutive "backslash" starting @ Key
-                    Dictionary<int, int> backslashRunLengths = new Dictionary<int, int>();
-
-                    // Get consecutive "backslash" that are present in the string
-                    for (int i = 0; i < slashIndices.Count; i++)
-                    {
-                        int runLength = 1;
-
-                        // Counts how many backslashes follow this one without a gap, so a run of
-                        // three at index 4 gives 4 -> 3.
-                        while (slashIndices.Contains(slashIndices[i] + runLength))
-                        {
-                            runLength++;
-                        }
-
-                        backslashRunLengths.Add(slashIndices[i], runLength);
-
-                        // Moves i to the last index of the run so the loop continues after it; the
-                        // sorted list keeps IndexOf pointing at that run.
-                        if (runLength > 1)
-                        { i = slashIndices.IndexOf((slashIndices[i] + runLength) - 1); }
-                    }
-
-                    foreach (int runStart in backslashRunLengths.Keys)
-                    {
-                        // Escape each "backslash" of the run with another "backslash". Each earlier
-                        // insert shifts later positions right, so offset adds the inserts
-                        // made so far to the original index.
-                        value = value.Insert(runStart + offset, new string('\\', backslashRunLengths[runStart]));
-                        offset += backslashRunLengths[runStart];
-                    }
-                }
+                // Each backslash gets another in front, so "a\b" becomes "a\\b" and "a\\b" becomes
+                // "a\\\\b".
+                value = value.Replace("\\", "\\\\");
 
                 // Quote indices are taken after the backslash pass, so they match the value as it
                 // is now; each quote gets a backslash in front, including one that was already
@@ -110,11 +71,10 @@ namespace Torritix.Pla.P1.Common
                     // Escape the Double-Quotes('"') from the Message
                     List<int> quoteIndices = Utility.AllIndexesOf(value, "\"");
 
-                    offset = 0;
                     foreach (int quoteIndex in quoteIndices)
                     {
-                        // Same shift rule as for backslashes: the n-th quote lands at its original
-                        // index plus n.
+                        // Each earlier insert shifts later positions right by one, so the n-th quote
+                        // lands at its original index plus n.
                         value = value.Insert(quoteIndex + offset, "\\");
                         offset++;
                     }
