@@ -281,25 +281,8 @@ namespace Torritix.Pla.P1.Common
             // Round trip through fields keeps blank values and writes nested values back as they
             // were; the updated field becomes a plain value.
             List<JsonFieldItem> messageFields = EventValueToFields(json);
+            FieldsUpdate(messageFields, name, value);
 
-            var fieldUpdated = false;
-            foreach (var item in messageFields)
-            {
-                if (item.Name.ToLowerInvariant() == name.ToLowerInvariant())
-                {
-                    item.Value = value;
-                    item.IsNested = false;
-                    fieldUpdated = true;
-                    break;
-                }
-            }
-
-            if (!fieldUpdated)
-            {
-                var newItem = new JsonFieldItem { Name = name, Value = value };
-                messageFields.Add(newItem);
-            }
-             
             return FieldsToMessage(messageFields);
         }
 
